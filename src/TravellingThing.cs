@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Subclasses must override SetMultiplier; the base throws.
+/// </summary>
+public class TravellingThing : MonoBehaviour {
+	virtual public void SetMultiplier(float speed) {
+		throw new UnityException();
+	}
+}
