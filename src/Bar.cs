@@ -17,7 +17,7 @@ public class Bar : MonoBehaviour {
     /// <summary>
     /// v scales the width; with both it also scales the height.
     /// </summary>
-    public void SetValue(float v, bool both)
+    public void SetValue(float v, bool both = false)
     {
         _bar.rectTransform.localScale = new Vector3(v, both ? v : 1, 1);
     }
