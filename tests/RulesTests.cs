@@ -110,6 +110,22 @@ public class RulesTests
     }
 
     [Fact]
+    public void AccuracyIsTheChanceToHit()
+    {
+        UnityEngine.Random.seed = 7;
+        var attacker = MakeMob(Allegiance.FRIENDLY, 10, 1, 1f);
+        attacker.Accuracy = 0.7f;
+        var target = MakeMob(Allegiance.ENEMY, 1000, 1, 1f);
+
+        var hits = Enumerable.Range(0, 400).Count(_ => attacker.Attack(target));
+        Assert.InRange(hits, 240, 320);
+        Assert.Equal(400 - hits, Shown(attacker).Misses);
+
+        attacker.AddBuff(new Buff { Attribute = MobAttribute.Accuracy, Value = -0.6f });
+        Assert.InRange(Enumerable.Range(0, 400).Count(_ => attacker.Attack(target)), 20, 60);
+    }
+
+    [Fact]
     public void BuffsReplaceThenAddAndAttributesRound()
     {
         var mob = MakeMob(Allegiance.FRIENDLY, 10, 1, 3f, damage: 2);
@@ -204,6 +220,23 @@ public class RulesTests
         ui.Picked(0);
 
         Assert.Equal(new[] { "EndEvent", "GoToMainMenu" }, core.Calls);
+    }
+
+    [Fact]
+    public void AnOptionThatIsNotAvailableCannotBePicked()
+    {
+        var core = new Core();
+        core.PlayerStats.Gold = 5;
+        var ui = new EventScreen();
+        EventFactory.Instance.GetSpecificEvent("City4").StartEvent(core, ui);
+        Assert.Equal("N/A: Rest [20 gold]", ui.Labels[0]);
+
+        ui.Picked(0);
+        Assert.Equal("A place to rest", ui.Text);
+        Assert.Equal(5, core.PlayerStats.Gold);
+
+        ui.Picked(1);
+        Assert.Equal("Your loss.", ui.Text);
     }
 
     [Fact]

@@ -109,8 +109,7 @@ namespace Assets.Scripts.Events
                 }
             )).TriggerCondition = stats => stats.CultistsDefeated == 2;
 
-            // The Condition only prefixes the label with "N/A: ". ShowNode does not stop the
-            // option from being picked, so the Effect can still run with less than 20 gold.
+            // Below 20 gold the Condition marks the label "N/A: " and the option can't be picked.
             AddSpecificEvent("City4", new GameEvent.Node("A place to rest",
                 new GameEvent.Option("Rest [20 gold]")
                 {
@@ -119,8 +118,7 @@ namespace Assets.Scripts.Events
                     {
                         Effect = c =>
                         {
-                            // Gold is taken before resting. With the condition unenforced, this
-                            // can take Gold below zero, for example from 5 to -15.
+                            // Gold is taken before resting.
                             c.PlayerStats.Gold -= 20;
                             c.PlayerStats.Rest();
                         }

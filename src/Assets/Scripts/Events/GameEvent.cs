@@ -93,6 +93,10 @@ namespace Assets.Scripts.Events
 
         private void OnEventOption(Option option)
         {
+            // An option marked "N/A: " can't be taken, so the event stays on its node.
+            if (!option.Condition(_gameCore.PlayerStats))
+                return;
+
             if (option.NextNode != null)
             {
                 _node = option.NextNode;

@@ -121,7 +121,7 @@ namespace Assets.Scripts.Player {
         /// </summary>
         public bool Attack(Mob mob) {
             _timeSinceAttack = 0;
-            if (Random.Range(0, 1f) < GetAttribute(MobAttribute.Accuracy)) {
+            if (Random.Range(0, 1f) < GetAttributeFloat(MobAttribute.Accuracy)) {
                 GraphicalListener.Attack();
                 mob.TakeDamage(GetAttribute(MobAttribute.Damage));
                 return true;
