@@ -10,8 +10,15 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name;
+        private string _name;
         internal bool destroyed;
+
+        /// <summary>A component has the name of its game object.</summary>
+        public string name
+        {
+            get { return this is Component ? ((Component)this).gameObject.name : _name; }
+            set { _name = value; }
+        }
 
         public static bool operator ==(Object a, Object b)
         {

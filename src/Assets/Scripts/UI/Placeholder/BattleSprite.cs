@@ -224,9 +224,10 @@ namespace Assets.Scripts.UI.Placeholder
             {
                 var animation = _noRangeUI.GetComponent<SkeletonAnimation>().state;
                 var ani = animation.SetAnimation(1, "Hide", false);
+                var hidden = _noRangeUI;
                 ani.Complete += delegate(Spine.AnimationState state, int index, int loopCount)
                 {
-                    Destroy(_noRangeUI);
+                    Destroy(hidden);
                 };
                 // Cleared at once so a later ShowNoRange can create a fresh indicator while the
                 // hide animation plays.
