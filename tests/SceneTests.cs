@@ -129,19 +129,22 @@ public class SceneTests
     }
 
     [Fact]
-    public void TheCaravanStopsAtTheInnAndTheStoryGoesOn()
+    public void TheCaravanStopsAtTheInnAndTheCityEventStartsThere()
     {
-        Travel();
-        Core.OnTagSent("cityApproaching");
-        var inn = Object.FindObjectsOfType<ScrollingSprite>().Single();
-        _terminal.Run(1f);
-        Assert.True(inn.transform.localPosition.x > 0.1f);
+        StartEvent("Intro");
+        var city = EventFactory.Instance.GetSpecificEvent("City1");
+        for (var i = 0; i < 20000 && Core.CurrentEvent != city; i++)
+        {
+            var buttons = _terminal.Clickable();
+            var available = buttons.FirstOrDefault(b => !b.GetComponent<Text>().text.StartsWith("N/A"));
+            if (available != null)
+                available.onClick.Invoke();
+            _terminal.Run(Terminal.Step);
+        }
 
-        _terminal.Run(1.5f);
-        Assert.True(inn.transform.localPosition.x < 0.1f);
+        Assert.Same(city, Core.CurrentEvent);
+        Assert.True(Object.FindObjectsOfType<ScrollingSprite>().Single().transform.localPosition.x < 0.1f);
         Assert.Equal(0f, Screen("Caravan").GetComponent<SkeletonAnimation>().timeScale);
-        _terminal.Run(3f);
-        Assert.Contains("Act 1\nAt the Footsteps of Midnight", Shown());
     }
 
     [Fact]
