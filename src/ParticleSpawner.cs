@@ -16,7 +16,7 @@ public class ParticleSpawner : MonoBehaviour{
 		if(timer > Interval){
 			// Resetting to zero drops any time overshooting Interval.
 			timer = 0f;
-			Vector3 PosDelta = Area*Random.value;
+			Vector3 PosDelta = new Vector3(Area.x*Random.value, Area.y*Random.value, Area.z*Random.value);
 			// Subtracting Area/2 centres the box on this object: Area (4,2,0) starts at position
 			// minus (2,1,0).
 			Vector3 genPos = transform.position-Area/2f+PosDelta;
@@ -26,8 +26,8 @@ public class ParticleSpawner : MonoBehaviour{
 	}
 	
 	private GameObject Choose(GameObject[] Prefabs){
-		float rValue = Random.value*(Prefabs.Length+1)-1;
-		return Prefabs[(int)rValue];
+		int rValue = Random.Range(0, Prefabs.Length);
+		return Prefabs[rValue];
 	}
 
 	void OnDrawGizmos(){

@@ -27,6 +27,7 @@ public class ScrollingBg : TravellingThing {
         // force rebuilds even for the same act; Start uses it because currentAct starts at 0.
         if (currentAct == act && force == false)
             return;
+        currentAct = act;
 
         SpriteRenderer firstSR = GetComponent<SpriteRenderer>();
         if (spritesList != null)

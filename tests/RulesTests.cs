@@ -105,7 +105,10 @@ public class RulesTests
         var battle = new BattleEngine(new[] { a, b, c }, new[] { MakeMob(Allegiance.ENEMY, 10, 1, 9f) });
 
         battle.MoveCharacter(c, -10);
+        Assert.Equal(new[] { -2, -1, -3 }, new[] { a, b, c }.Select(m => m.GetTargetBattlePosition()));
 
+        // Already at the back, the move is clamped to its own slot and no one shifts.
+        battle.MoveCharacter(c, -10);
         Assert.Equal(new[] { -2, -1, -3 }, new[] { a, b, c }.Select(m => m.GetTargetBattlePosition()));
     }
 
@@ -237,6 +240,29 @@ public class RulesTests
 
         ui.Picked(1);
         Assert.Equal("Your loss.", ui.Text);
+    }
+
+    [Fact]
+    public void PaidOptionsTakeTheGoldTheyNameAndGiveWhatTheySay()
+    {
+        var core = new Core();
+        var ui = new EventScreen();
+        var hero = core.PlayerStats.PlayerCharacters[0];
+        core.PlayerStats.Gold = 40;
+
+        EventFactory.Instance.GetSpecificEvent("OldWoman1").StartEvent(core, ui);
+        ui.Picked(0);
+        Assert.Equal(10, core.PlayerStats.Gold);
+        EventFactory.Instance.GetSpecificEvent("OldWoman1").StartEvent(core, ui);
+        ui.Picked(1);
+        Assert.Equal(5, core.PlayerStats.Gold);
+
+        hero.LoseSanity(2);
+        core.PlayerStats.Gold = 20;
+        EventFactory.Instance.GetSpecificEvent("GraveDigger").StartEvent(core, ui);
+        ui.Picked(0);
+        Assert.Equal(0, core.PlayerStats.Gold);
+        Assert.Equal(hero.GetAttribute(MobAttribute.MaxSanity) - 1, hero.GetAttribute(MobAttribute.Sanity));
     }
 
     [Fact]

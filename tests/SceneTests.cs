@@ -277,8 +277,18 @@ public class SceneTests
         Assert.NotEmpty(mist);
 
         _terminal.Run(20f);
-
         Assert.All(mist, m => Assert.True(m == null));
+
+        // Spawns fill the whole area, not only its diagonal, and each prefab comes as often.
+        var spawner = Object.FindObjectsOfType<ParticleSpawner>().Single();
+        spawner.Prefabs = new[] { new GameObject("a"), new GameObject("b") };
+        spawner.Interval = 0f;
+        UnityEngine.Random.seed = 1;
+        _terminal.Run(10f);
+        var spawned = spawner.GetComponentsInChildren<Transform>().Where(t => t != spawner.transform).ToList();
+        var offDiagonal = spawned.Select(t => t.position - spawner.transform.position).Count(d => Mathf.Abs(d.y + 3 - (d.x + 6) / 2) > 1);
+        Assert.True(offDiagonal > spawned.Count / 2);
+        Assert.InRange(spawned.Count(t => t.name == "a"), spawned.Count * 2 / 5, spawned.Count * 3 / 5);
     }
 
     [Fact]

@@ -91,6 +91,9 @@ namespace Assets.Scripts.Battle
             var side = prevPos < 0 ? _allies : _enemies;
 
             pos = prevPos < 0 ? Mathf.Clamp(pos, -side.Length, -1) : Mathf.Clamp(pos, 0, side.Length - 1);
+            // A move clamped back onto its own slot passes no one.
+            if (pos == prevPos)
+                return;
 
             // The mobs being passed over shift one step back toward the mover's old slot. An ally
             // at -1 moved to -3 gives delta +1, so mobs at -2 and -3 go to -1 and -2.

@@ -52,7 +52,10 @@ namespace Assets.Scripts.Events
                     // gold hides the option.
                     Condition = p => p.Gold >= 5,
                     NextNode = new GameEvent.Node("Well, the law is the law. You are happy that the current situation of the world isn't bad enough that it turns you into a bandit, and you are grateful to the government for pretending to maintain the road with your toll money. [-5 gold, +1 sanity all]") {
-                        Effect = core => core.PlayerStats.Gold -= 5
+                        Effect = core => {
+                            core.PlayerStats.Gold -= 5;
+                            core.PlayerStats.ForAllHeroes(hero => hero.HealSanity(1));
+                        }
                     }
 
                 },
@@ -104,12 +107,12 @@ namespace Assets.Scripts.Events
             // at random. The same name prefixes the story flag set below.
             AddSpecificEvent("OldWoman1", new GameEvent.Node("\"Please, spare some coins for a sick woman\", says the old, skinny old lady. Her eyes are grey, and her white hair contrasts with her black robe. She approached as you stopped for a short break, seemingly coming from nowhere.", new[] {
                 new GameEvent.Option("Give her 30 coins") {
-                    // This check matches the 30-coin gift, and the 5-coin option below uses the
-                    // same check. Neither Effect deducts gold, so these conditions only decide
-                    // which options are shown.
+                    // This check matches the 30-coin gift, and the 5-coin option below checks its
+                    // own 5 coins, so neither gift leaves Gold negative.
                     Condition = p => p.Gold >= 30,
                     NextNode = new GameEvent.Node("Her face can hardly contain her shock as you give her the incredibly generous gift. \"Your generosity shall not go unrewarded.\" As she says that, a great silver light envelops you, and you feel mighty. [+1 Damage to all]") {
                         Effect = c => {
+                            c.PlayerStats.Gold -= 30;
                             c.PlayerStats.ForAllHeroes(h => h.AddBuff(new Buff() { Attribute = MobAttribute.Damage, Value = 1 }));
                             // This flag is set by both generous options, so either gift counts as
                             // helping. Refusing her or robbing her never sets it, and its key is
@@ -122,6 +125,7 @@ namespace Assets.Scripts.Events
                     Condition = p => p.Gold >= 5,
                     NextNode = new GameEvent.Node("\"Thank you for your generosity. May your bodies and souls find good rest.\" You feel a great refreshment through your body, but as you turn to thank the woman, she is gone. [+1 Health/Sanity to all]") {
                         Effect = c => {
+                            c.PlayerStats.Gold -= 5;
                             // Sanity and health are restored together per hero, each by 1.
                             c.PlayerStats.ForAllHeroes(h => { 
                                 h.HealSanity(1);
@@ -251,11 +255,13 @@ namespace Assets.Scripts.Events
             AddSpecificEvent("Boss1", new GameEvent.Node("After countless hours on the road leading from home to your destiny, you come upon the hill which marks the end of the road. From here on, the forces of evil rule unchallenged. Until now.", new [] {
                 new GameEvent.Option("Continue") {
                     // The boss fight is three zombies plus one skeleton, and its AfterResume node
-                    // is the one that follows that battle.
+                    // is the one that follows that battle; it costs every hero 1 sanity.
                     NextNode = new GameEvent.Node("However, as you climb the hill, you feel a chilling presence surrounding you. \"Welcome, human.\", said the chilly, raspid voice of a skeletal warrior. His silver sword glimmered, and with an inhuman yell, they descended upon you.") {
                         PostEffect = c => c.StartBattle(MobFactory.MakeZombie(), MobFactory.MakeZombie(),
                                                          MobFactory.MakeZombie(), MobFactory.MakeSkeleton()),
-                        AfterResume = new GameEvent.Node("Somehow, you seem to have survived the undead horde. Their bodies now lying broken upon the dead grass of the hill, you step upon the skull of the skeletal warrior, shattering it as you gaze towards the grey town beyond: the village of the damned itself. You'll have to cross it. [-1 Sanity to all]")
+                        AfterResume = new GameEvent.Node("Somehow, you seem to have survived the undead horde. Their bodies now lying broken upon the dead grass of the hill, you step upon the skull of the skeletal warrior, shattering it as you gaze towards the grey town beyond: the village of the damned itself. You'll have to cross it. [-1 Sanity to all]") {
+                            Effect = c => c.PlayerStats.ForAllHeroes(hero => hero.LoseSanity(1))
+                        }
                     }
                 }
             }));

@@ -111,6 +111,7 @@ namespace Assets.Scripts.Events
             // Only reachable through doPayGravedigger (Gold >= 20), so gold does not drop below
             // zero here.
             core.PlayerStats.Gold -= 20;
+            core.PlayerStats.ForAllHeroes(p => p.HealSanity(1));
         };
 
         /// <summary>

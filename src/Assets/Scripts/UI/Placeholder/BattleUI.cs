@@ -85,7 +85,7 @@ namespace Assets.Scripts.UI.Placeholder {
             if (show) {
                 // Half a slot short of the target on the side of travel, so the arrow points
                 // toward it.
-                var x = BattleSprite.BattleToWorldX(moveTo + (moveTo > getBattlePosition ? +0.5f : -0.5f), mob.GetAllegiance());
+                var x = BattleSprite.BattleToWorldX(moveTo + (moveTo > getBattlePosition ? -0.5f : +0.5f), mob.GetAllegiance());
                 _arrow.transform.position = new Vector3(x, 2, 0);
             }
         }
