@@ -20,7 +20,7 @@ namespace Assets.Scripts.Events
         /// Applies a -0.1 Accuracy buff to every hero, which lowers accuracy by the 10% the
         /// fountain text announces.
         /// </summary>
-        private GameEvent.NodeEffect boostStats = (core) =>
+        private GameEvent.NodeEffect loseAccuracy = (core) =>
         {
             core.PlayerStats.ForAllHeroes((hero) =>
             {
@@ -72,10 +72,9 @@ namespace Assets.Scripts.Events
         };
 
         /// <summary>
-        /// Deals 1 damage to every hero. Despite the name, sanity is not touched, which matches the
-        /// "[-1 HP to all]" text.
+        /// Deals 1 damage to every hero, which matches the "[-1 HP to all]" text.
         /// </summary>
-        private GameEvent.NodeEffect loseSanityOnBuggerOff = core =>
+        private GameEvent.NodeEffect loseHealthOnBuggerOff = core =>
         {
             core.PlayerStats.ForAllHeroes(p =>
             {
@@ -213,7 +212,7 @@ namespace Assets.Scripts.Events
         /// <summary>
         /// Prize for winning the coin game (+20 gold). Only the "Heads" path reaches it.
         /// </summary>
-        private GameEvent.NodeEffect teachTricks = core =>
+        private GameEvent.NodeEffect winCoinGame = core =>
         {
             core.PlayerStats.Gold += 20;
         };
@@ -269,7 +268,7 @@ namespace Assets.Scripts.Events
                 }
             )).TriggerCondition = stats => stats.GetFlag("OldWoman1:Helped");
 
-            // One-off fountain encounter. Intervening costs accuracy through boostStats, and
+            // One-off fountain encounter. Intervening costs accuracy through loseAccuracy, and
             // walking away pays 8 gold.
             AddEvent(new GameEvent.Node(
                  "As you venture further within the village, you see a small commotion near a fountain. It's some adorable kids! And they're playing with the water. As you come closer, you notice they're something "
@@ -289,7 +288,7 @@ namespace Assets.Scripts.Events
                                         "As she moves away, she seems to grasp a strange charm that was hanging from her neck. It gives you the chills, though you're sure that you're " +
                                         "just being paranoid. [-10% accuracy to all]")
                                     {
-                                        Effect = boostStats
+                                        Effect = loseAccuracy
                                     }
                                 })
                         })
@@ -370,7 +369,7 @@ namespace Assets.Scripts.Events
                         "They don't take the dismissal very well, and start surrounding and punching the wagon. After some attrition, you manage to send them off, amidst a wave " +
                         "of insults coming from them, but not without taking some bruises yourself. [-1 HP to all]")
                     {
-                        Effect = loseSanityOnBuggerOff
+                        Effect = loseHealthOnBuggerOff
                     }
                 }
             ));
@@ -400,7 +399,7 @@ namespace Assets.Scripts.Events
                                             "a hug as you discretely take a few steps back. \"My game works! Did you have fun?\", he asks. You nod without thinking what could be the consequences " +
                                             "of not agreeing with him. \"Here's your prize!\" [+20 gold]")
                                         {
-                                            Effect = teachTricks
+                                            Effect = winCoinGame
                                         }
                                     })
                             },

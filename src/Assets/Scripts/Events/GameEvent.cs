@@ -73,10 +73,10 @@ namespace Assets.Scripts.Events
 
             if (node.Options != null)
             {
-                var validOptions = node.Options;
-                if (validOptions.Length > 0)
-                    _ui.ShowOptions(validOptions.Select(o => (o.Condition(stats) ? string.Empty : "N/A: ") + o.Label(stats)).ToArray(),
-                        n => OnEventOption(validOptions[n]));
+                var options = node.Options;
+                if (options.Length > 0)
+                    _ui.ShowOptions(options.Select(o => (o.Condition(stats) ? string.Empty : "N/A: ") + o.Label(stats)).ToArray(),
+                        n => OnEventOption(options[n]));
                 else
                     ShowDefaultOption();
             }
