@@ -271,6 +271,8 @@ public class SceneTests
     [Fact]
     public void TheSpawnerSpawnsMistThatGoesAway()
     {
+        // Mist spawned at the left edge leaves the view at once, so the spawns are seeded.
+        UnityEngine.Random.seed = 1;
         Travel();
         _terminal.Run(6f);
         var mist = Object.FindObjectsOfType<MoveAndFade>();
@@ -283,7 +285,6 @@ public class SceneTests
         var spawner = Object.FindObjectsOfType<ParticleSpawner>().Single();
         spawner.Prefabs = new[] { new GameObject("a"), new GameObject("b") };
         spawner.Interval = 0f;
-        UnityEngine.Random.seed = 1;
         _terminal.Run(10f);
         var spawned = spawner.GetComponentsInChildren<Transform>().Where(t => t != spawner.transform).ToList();
         var offDiagonal = spawned.Select(t => t.position - spawner.transform.position).Count(d => Mathf.Abs(d.y + 3 - (d.x + 6) / 2) > 1);
