@@ -88,22 +88,22 @@ namespace Assets.Scripts.UI.Placeholder
                 var myBPos = _mob.GetBattlePosition();
                 // The float slot gap is cast to int, which truncates toward zero, so the pointer
                 // must travel a full slot before any move is made.
-                var target = (int)(mouseBPos - myBPos);
-                var otherTarget = (int)(_mob.GetBattlePosition() + target);
-                var clampTarget = (int)_mob.GetBattlePosition();
+                var offset = (int)(mouseBPos - myBPos);
+                var targetSlot = (int)(_mob.GetBattlePosition() + offset);
+                var currentSlot = (int)_mob.GetBattlePosition();
 
                 if (Input.GetMouseButton(0))
-                    _battleUI.SetMoveCursor(_mob, clampTarget, otherTarget);
+                    _battleUI.SetMoveCursor(_mob, currentSlot, targetSlot);
                 else
                 {
                     // On mouse release the cursor is reset and the move is applied once, only if
                     // the slot changed.
-                    _battleUI.SetMoveCursor(_mob, clampTarget, clampTarget);
+                    _battleUI.SetMoveCursor(_mob, currentSlot, currentSlot);
                     _selected = false;
                     _selectionHolder = null;
 
-                    if (target != 0)
-                        _battle.MoveCharacter(_mob, otherTarget);
+                    if (offset != 0)
+                        _battle.MoveCharacter(_mob, targetSlot);
                 }
             }
 

@@ -74,8 +74,8 @@ namespace Assets.Scripts.UI.Placeholder {
         /// <summary>
         /// The arrow exists only while the move target differs from the current position.
         /// </summary>
-        public override void SetMoveCursor(Mob mob, int getBattlePosition, int moveTo) {
-            var show = getBattlePosition != moveTo;
+        public override void SetMoveCursor(Mob mob, int battlePosition, int moveTo) {
+            var show = battlePosition != moveTo;
             if (show && _arrow == null) {
                 _arrow = (GameObject) Instantiate(_arrowPrefab);
             }
@@ -85,7 +85,7 @@ namespace Assets.Scripts.UI.Placeholder {
             if (show) {
                 // Half a slot short of the target on the side of travel, so the arrow points
                 // toward it.
-                var x = BattleSprite.BattleToWorldX(moveTo + (moveTo > getBattlePosition ? -0.5f : +0.5f), mob.GetAllegiance());
+                var x = BattleSprite.BattleToWorldX(moveTo + (moveTo > battlePosition ? -0.5f : +0.5f), mob.GetAllegiance());
                 _arrow.transform.position = new Vector3(x, 2, 0);
             }
         }
