@@ -112,7 +112,7 @@ public class ScrollingBg : TravellingThing {
 		return max-FRESCURA;
 	}
 	
-	override public void SetMultiplier(float speed) {
-		multiplier = speed;
+	override public void SetMultiplier(float multiplier) {
+		this.multiplier = multiplier;
 	}
 }

@@ -31,7 +31,7 @@ public class ScrollingSprite : TravellingThing {
 		}
 	}
 
-	override public void SetMultiplier(float speed) {
-		multiplier = speed;
+	override public void SetMultiplier(float multiplier) {
+		this.multiplier = multiplier;
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Subclasses must override SetMultiplier; the base throws.
 /// </summary>
 public class TravellingThing : MonoBehaviour {
-	virtual public void SetMultiplier(float speed) {
+	virtual public void SetMultiplier(float multiplier) {
 		throw new UnityException();
 	}
 }
