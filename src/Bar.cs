@@ -3,10 +3,10 @@ using UnityEngine.UI;
 
 public class Bar : MonoBehaviour {
     [SerializeField]
-    private UnityEngine.UI.Image _border;
+    private Image _border;
 
     [SerializeField]
-    private UnityEngine.UI.Image _bar;
+    private Image _bar;
 
     public void SetColour(Color bar, Color border)
     {

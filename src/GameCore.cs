@@ -13,7 +13,7 @@ using UnityEngine;
 /// <summary>
 /// This is the global core of he entire game as an actual actual Unity Game Object
 /// </summary>
-public class GameCore : MonoBehaviour, Assets.Scripts.Core.ICore
+public class GameCore : MonoBehaviour, ICore
 {
     public delegate void OptionPicked(int n);
     private delegate void ActionToDo();

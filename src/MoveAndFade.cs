@@ -9,8 +9,7 @@ public class MoveAndFade : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        Vector3 temp = transform.position + new Vector3(Speed.x, Speed.y, 0) * (Time.deltaTime);
-        transform.position = temp;
+        transform.position += new Vector3(Speed.x, Speed.y, 0) * Time.deltaTime;
 
         // The budget shrinks by a fixed amount each frame, not each second. At speed 5, that is
         // 0.005 per frame, so the default 4.0 lasts 800 frames.

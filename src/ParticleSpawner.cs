@@ -26,8 +26,7 @@ public class ParticleSpawner : MonoBehaviour{
 	}
 	
 	private GameObject Choose(GameObject[] Prefabs){
-		int rValue = Random.Range(0, Prefabs.Length);
-		return Prefabs[rValue];
+		return Prefabs[Random.Range(0, Prefabs.Length)];
 	}
 
 	void OnDrawGizmos(){

@@ -55,7 +55,7 @@ public class ScrollingBg : TravellingThing {
 			GameObject go = new GameObject();
 			go.transform.parent = this.transform;
 
-			SpriteRenderer sr = go.AddComponent<SpriteRenderer>() as SpriteRenderer;
+			SpriteRenderer sr = go.AddComponent<SpriteRenderer>();
 			if (this.sequentialSprites != null && this.sequentialSprites.Count > 0)
 			{
 				spriteCount++;
@@ -76,8 +76,7 @@ public class ScrollingBg : TravellingThing {
 
 			// Each tile is pulled left by i*FRESCURA times i to overlap its neighbour, e.g. width
 			// 4 and i 2 gives x = (4 - 0.1) * 2 = 7.8.
-			Vector3 pos = new Vector3(sr.bounds.size.x - i*FRESCURA, 0, 0)*i;
-			go.transform.localPosition = pos;
+			go.transform.localPosition = new Vector3(sr.bounds.size.x - i*FRESCURA, 0, 0)*i;
 		}
 	}
 

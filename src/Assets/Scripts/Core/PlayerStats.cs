@@ -97,7 +97,7 @@ namespace Assets.Scripts.Core {
         }
 
         public void RemoveDead() {
-            PlayerCharacters = LivingCharacters.ToArray();
+            PlayerCharacters = LivingCharacters;
         }
     }
 }

@@ -198,13 +198,11 @@ namespace Assets.Scripts.UI.Placeholder
         /// </summary>
         public static Vector3 GetScreenPosition(Transform transform, Canvas canvas)
         {
-            Vector3 position;
             float width = canvas.GetComponent<RectTransform>().sizeDelta.x;
             float height = canvas.GetComponent<RectTransform>().sizeDelta.y;
             float x = Camera.main.WorldToScreenPoint(transform.position).x / Screen.width;
             float y = Camera.main.WorldToScreenPoint(transform.position).y / Screen.height;
-            position = new Vector3(width * x - width/2, y * height - height/2);
-            return position;
+            return new Vector3(width * x - width/2, y * height - height/2);
         }
 
         public void ShowNoRange()
@@ -222,8 +220,7 @@ namespace Assets.Scripts.UI.Placeholder
         {
             if (_noRangeUI != null)
             {
-                var animation = _noRangeUI.GetComponent<SkeletonAnimation>().state;
-                var ani = animation.SetAnimation(1, "Hide", false);
+                var ani = _noRangeUI.GetComponent<SkeletonAnimation>().state.SetAnimation(1, "Hide", false);
                 var hidden = _noRangeUI;
                 ani.Complete += delegate(Spine.AnimationState state, int index, int loopCount)
                 {
